@@ -32,8 +32,7 @@ public class ItemHolder_Bobbing : MonoBehaviour
 
         // rotate item
         itemRotation.x = Mathf.Lerp(itemRotation.x, Mathf.Abs(Mathf.Sin(_time) * rotAmplitude.x), Time.deltaTime * smooth);
-        // The y value is negated before each blend, so its sign flips every frame.
-        itemRotation.y = Mathf.Lerp(-itemRotation.y, Mathf.Sin(_time) * rotAmplitude.y, Time.deltaTime * smooth);
+        itemRotation.y = Mathf.Lerp(itemRotation.y, Mathf.Sin(_time) * rotAmplitude.y, Time.deltaTime * smooth);
         // The x rotation and y position use Abs, so they only swing to one side while z and x
         // position swing both ways.
         itemRotation.z = Mathf.Lerp(itemRotation.z, Mathf.Sin(_time) * rotAmplitude.z, Time.deltaTime * smooth);
