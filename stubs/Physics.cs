@@ -36,6 +36,7 @@ namespace UnityEngine
 
         /// <summary>Moves each body one axis at a time and stops it at the static boxes it runs into.</summary>
         internal static void Step(float dt) {
+            var statics = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(Boxes(), b => b.GetComponent<Rigidbody>() == null));
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) {
                 if (rb.isKinematic) { rb.change = Vector3.zero; continue; }
                 rb.velocity = (rb.velocity + rb.change) / (1 + rb.drag * dt);
@@ -44,8 +45,7 @@ namespace UnityEngine
                 for (int axis = 0; axis < 3; axis++) {
                     if (rb.velocity[axis] == 0) continue;
                     p[axis] += rb.velocity[axis] * dt;
-                    foreach (BoxCollider box in Boxes()) {
-                        if (box.GetComponent<Rigidbody>() != null) continue;
+                    foreach (BoxCollider box in statics) {
                         Vector3 c = box.transform.position, h = box.Half + half;
                         if (System.Math.Abs(p.x - c.x) < h.x && System.Math.Abs(p.y - c.y) < h.y && System.Math.Abs(p.z - c.z) < h.z) {
                             p[axis] = rb.velocity[axis] > 0 ? c[axis] - h[axis] : c[axis] + h[axis];
