@@ -116,6 +116,12 @@ public class Movement_Controller : NetworkBehaviour
         inputActions.UserKeybinds.Jump.performed += Jumps;
     }
 
+    public override void OnDestroy() {
+        // The input outlives this body, so its jump handler comes off with it.
+        inputActions.UserKeybinds.Jump.performed -= Jumps;
+        base.OnDestroy();
+    }
+
     public void Init(Vector3 pos) {
         transform.position = pos;
 

@@ -47,6 +47,7 @@ namespace Unity.Netcode
         public bool IsClient => NetworkManager.IsClient;
         public bool IsHost => NetworkManager.IsHost;
         public virtual void OnNetworkSpawn() { }
+        public virtual void OnDestroy() { }
     }
 }
 

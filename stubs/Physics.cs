@@ -20,7 +20,12 @@ namespace UnityEngine
     /// <summary>A body of mass 1; forces wait for the next physics step, as in Unity.</summary>
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
+        internal Vector3 v;
+        /// <summary>As in Unity, it throws once the body is destroyed.</summary>
+        public Vector3 velocity {
+            get => this == null ? throw new MissingReferenceException("destroyed Rigidbody") : v;
+            set => v = this == null ? throw new MissingReferenceException("destroyed Rigidbody") : value;
+        }
         public float drag;
         public bool isKinematic;
         public RigidbodyInterpolation interpolation;
@@ -29,6 +34,8 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
             change += mode == ForceMode.Force ? force * Time.fixedDeltaTime : force;
     }
+
+    public class MissingReferenceException : System.Exception { public MissingReferenceException(string m) : base(m) { } }
 
     public static class Physics
     {
@@ -39,17 +46,17 @@ namespace UnityEngine
             var statics = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(Boxes(), b => b.GetComponent<Rigidbody>() == null));
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) {
                 if (rb.isKinematic) { rb.change = Vector3.zero; continue; }
-                rb.velocity = (rb.velocity + rb.change) / (1 + rb.drag * dt);
+                rb.v = (rb.v + rb.change) / (1 + rb.drag * dt);
                 rb.change = Vector3.zero;
                 Vector3 p = rb.transform.position, half = rb.GetComponent<BoxCollider>()?.Half ?? Vector3.zero;
                 for (int axis = 0; axis < 3; axis++) {
-                    if (rb.velocity[axis] == 0) continue;
-                    p[axis] += rb.velocity[axis] * dt;
+                    if (rb.v[axis] == 0) continue;
+                    p[axis] += rb.v[axis] * dt;
                     foreach (BoxCollider box in statics) {
                         Vector3 c = box.transform.position, h = box.Half + half;
                         if (System.Math.Abs(p.x - c.x) < h.x && System.Math.Abs(p.y - c.y) < h.y && System.Math.Abs(p.z - c.z) < h.z) {
-                            p[axis] = rb.velocity[axis] > 0 ? c[axis] - h[axis] : c[axis] + h[axis];
-                            rb.velocity[axis] = 0;
+                            p[axis] = rb.v[axis] > 0 ? c[axis] - h[axis] : c[axis] + h[axis];
+                            rb.v[axis] = 0;
                         }
                     }
                 }

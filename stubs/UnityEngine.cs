@@ -24,8 +24,12 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static void Destroy(Object o) {
+            if (o.destroyed) return;
             o.destroyed = true;
-            if (o is GameObject g) foreach (Transform c in g.transform.children) Destroy(c.gameObject);
+            if (o is MonoBehaviour b && b.awoken) b.Call("OnDestroy");
+            if (o is not GameObject g) return;
+            foreach (Component c in g.components) Destroy(c);
+            foreach (Transform c in g.transform.children) Destroy(c.gameObject);
         }
 
         public static T[] FindObjectsOfType<T>() =>
@@ -198,7 +202,7 @@ namespace UnityEngine
 
         /// <summary>Unloads the scene.</summary>
         public static void Clear() {
-            foreach (GameObject g in objects) g.destroyed = true;
+            foreach (GameObject g in objects) Object.Destroy(g);
             objects.Clear();
             invokes.Clear();
         }

@@ -84,6 +84,9 @@ public class Jobs
         s.Run(15, "space");
         Assert.False(Mc(s).isGrounded);
         Assert.True(Mc(s).transform.position.y > 1.5f);
+        UnityEngine.Object.Destroy(s.Local.gameObject);
+        s.Run(1);
+        s.Run(1, "space");
     }
 
     [Fact]
