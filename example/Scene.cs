@@ -69,6 +69,8 @@ public class Scene
     static GameObject Player(string name, float pace) {
         var root = new GameObject(name);
         root.AddComponent<NetworkObject>();
+        // The camera rig comes first, so its scripts start before the body's: Unity sets no order.
+        var holder = new GameObject("CameraHolder", root.transform);
         var body = new GameObject("Body", root.transform) { layer = Body };
         body.AddComponent<BoxCollider>();
         body.AddComponent<Rigidbody>().isKinematic = true;
@@ -82,7 +84,6 @@ public class Scene
             ("targetWallrunHeight", 1f), ("startWallrunGrav", 2f), ("cooldownTime", .3f), ("cyoteTime", .2f), ("jumpBuffer", .2f));
         body.AddComponent<MovementDirectionCalculation>();
 
-        var holder = new GameObject("CameraHolder", root.transform);
         Set(holder.AddComponent<Camera_Holder>(), ("target", body.transform), ("offset", new Vector3(0, .6f, 0)));
         var cam = new GameObject("Camera", holder.transform);
         var cc = cam.AddComponent<Camera_Controller>();

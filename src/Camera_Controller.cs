@@ -26,8 +26,8 @@ public class Camera_Controller : MonoBehaviour
 
     private void Start()
     {
-        // Set twice: once before any reference is read, and again after setup once mc.isEnabled is
-        // settled.
+        // Set twice: once before any reference is read, and again after setup. mc.isEnabled is
+        // settled when the player spawns.
         enabled = mc.isEnabled;
         // Making variables work
         rb = mc.rb;

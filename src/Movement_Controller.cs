@@ -116,6 +116,11 @@ public class Movement_Controller : NetworkBehaviour
         inputActions.UserKeybinds.Jump.performed += Jumps;
     }
 
+    public override void OnNetworkSpawn() {
+        // Settled at spawn, before any Start on the player reads it.
+        isEnabled = IsOwner;
+    }
+
     public override void OnDestroy() {
         // The input outlives this body, so its jump handler comes off with it.
         inputActions.UserKeybinds.Jump.performed -= Jumps;
