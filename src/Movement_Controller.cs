@@ -145,6 +145,7 @@ public class Movement_Controller : NetworkBehaviour
 
                 // COUNTDOWN
                 if (cyoteTimeTimer > 0) {
+                    cyoteTimeTimer = 0;
                     rb.velocity = new Vector3(rb.velocity.x, states[currentState].jump, rb.velocity.z);
                     return;
                 }

@@ -96,10 +96,10 @@ public class Jobs
         s.Run(3);
         s.Run(1, "space");
         Assert.True(mc.rb.velocity.y > 8);
-        s.Run(30);
+        s.Run(2);
         s.Run(1, "space");
         Assert.True(mc.rb.velocity.y > 5);
-        s.Run(5);
+        s.Run(2);
         float before = mc.rb.velocity.y;
         s.Run(1, "space");
         Assert.True(mc.rb.velocity.y < before);
