@@ -62,15 +62,15 @@ public class MovementDirectionCalculation : MonoBehaviour
     /// Adds air speed only until velocity along the input reaches drag, used here as an air speed
     /// cap. Example: cap 10, current 7 along input, speed 5 gives a push of 3.
     /// </summary>
-    private Vector3 AirMovement(Vector3 vector3) {
-        Vector3 velocityProj = Vector3.Project(mc.rb.velocity, vector3);
+    private Vector3 AirMovement(Vector3 direction) {
+        Vector3 velocityProj = Vector3.Project(mc.rb.velocity, direction);
 
         // Input pointing against or across the current velocity is always allowed, up to drag plus
         // that velocity, so turning and braking stay available.
-        bool dotClamp = Vector3.Dot(vector3, velocityProj) <= 0;
+        bool dotClamp = Vector3.Dot(direction, velocityProj) <= 0;
 
         if (velocityProj.magnitude < mc.states[mc.currentState].drag || dotClamp) {
-            Vector3 returnValue = vector3.normalized * mc.states[mc.currentState].speed;
+            Vector3 returnValue = direction.normalized * mc.states[mc.currentState].speed;
 
             if (!dotClamp) {
                 returnValue = Vector3.ClampMagnitude(returnValue, mc.states[mc.currentState].drag - velocityProj.magnitude);

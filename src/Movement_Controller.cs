@@ -333,10 +333,10 @@ public class Movement_Controller : NetworkBehaviour
     }
 
     /// <summary>
-    /// v true means a wall jump: short cooldown plus a push away and up. Otherwise the cooldown is
-    /// seven times as long.
+    /// A wall jump gets a short cooldown plus a push away and up. Otherwise the cooldown is seven
+    /// times as long.
     /// </summary>
-    void StopWallrun(bool v) {
+    void StopWallrun(bool wallJump) {
         _gravity = gravity;
 
         if(isGrounded) {
@@ -345,7 +345,7 @@ public class Movement_Controller : NetworkBehaviour
             currentState = 2;
         }
 
-        if(v) {
+        if(wallJump) {
             cooldownTimer = cooldownTime;
             rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z) + wallHit.normal * states[currentState].jump + Vector3.up * states[currentState].jump;
             return;
